@@ -1,0 +1,285 @@
+using System;
+using System.Net.Sockets;
+using System.Timers;
+using System.Threading;
+using UDManagerDownload.resourcesFiles;
+
+namespace UDManager
+{
+    public class DownloadFile
+    {   
+        #region declaratii si constructor
+        #region Delegates
+            /// <summary>
+            /// Raised when the download pauses, resumes or finishes; isFinish tells completion
+            /// apart from a pause.
+            /// </summary>
+            public delegate void    DownloadState_handler(bool isDlding, bool isFinish, DownloadInfo dlFileInfo);
+            public event            DownloadState_handler ShiftDownloadStateEv;
+
+            /// <summary>
+            /// Gets each received block with HTTP headers already stripped from the first one.
+            /// </summary>
+            public delegate void    PacketDownloaded_handler(Byte[] data, DownloadFile fileDlState);
+            public event            PacketDownloaded_handler PacketDlEv;
+
+            /// <summary>
+            /// Raised about once a second with speed in KB per second and estimated seconds left.
+            /// </summary>
+            public delegate void    OneSecReport_handler(decimal dlSpeed, int estimatedTime, DownloadInfo dlFileinfo);
+            public event            OneSecReport_handler OneSecReport;
+        #endregion
+        private DownloadInfo    dlinfoIntern;
+
+        private Socket          dlSocket = null;
+        private byte[]          bytDatePrimite = null;
+
+        private bool            isDlding;
+        private bool            isFirstPart;
+        /// <summary>
+        /// Holds the downloaded byte count at the previous report, so the difference per tick is
+        /// the speed.
+        /// </summary>
+        private int                  intDlAcumulator;
+
+        /// <summary>
+        /// Counts ticks with no pending data on a download of unknown length; two such ticks end
+        /// it.
+        /// </summary>
+        private int                  asycChecker = 0;
+        private System.Timers.Timer  tmrAquireData;
+
+            public DownloadFile(string strFile)
+            {
+                dlinfoIntern = new DownloadInfo(strFile, true);
+            }
+
+            /// <summary>
+            /// Downloads without resume support are rejected before any state file is written.
+            /// </summary>
+            public DownloadFile(Uri uriToDlFile, Settings.DownloadPriority priority, string strDlLocat)
+            {
+                dlinfoIntern = new DownloadInfo(uriToDlFile, priority, strDlLocat);
+                if (!dlinfoIntern.CanResumeDownload)
+                {
+                    throw new Exception(Settings.GetStringResx("UDManager_DownloadFile_mes1"));
+                }
+                // The state file is written at once so the download can be resumed even if it
+                // never starts.
+                dlinfoIntern.SaveDownloadInfo();
+            }
+        #endregion
+
+        #region Proprietati
+            public DownloadInfo FileDownloadInfo
+            {
+                get
+                {
+                    return dlinfoIntern;
+                }
+            }
+            public bool IsDownloading
+            {
+                get
+                {
+                    return isDlding;
+                }
+                set
+                {
+                    isDlding = value;
+                }
+            }
+        #endregion
+
+        #region Metode Publice
+            public void StartDownload()
+            {
+                dlSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                dlSocket.Connect(dlinfoIntern.AddressToFile.Host, dlinfoIntern.AddressToFile.Port);
+
+                // Must be true before the receive thread starts, or its loop would exit at once.
+                isDlding = true;
+                Thread tredDateReceive = new Thread(new ThreadStart(asyncReciveData));
+                tredDateReceive.Start();
+
+                string strRequestToSend;
+                
+                // Resuming asks for the bytes from the saved count up to FileLength.
+                if (dlinfoIntern.CanResumeDownload)
+                    strRequestToSend = "GET " + dlinfoIntern.AddressToFile.AbsolutePath +
+                                        " HTTP/1.1\r\n" +
+                                        "Host: " + dlinfoIntern.AddressToFile.Host + "\r\n" +
+                                        "Range: bytes=" + dlinfoIntern.DownloadedData.ToString() + "-" + dlinfoIntern.FileLength + "\r\n" +
+                                        "Connection: Keep-alive\r\n\r\n";
+                else
+                    strRequestToSend = "GET /" + dlinfoIntern.AddressToFile.AbsolutePath +
+                                        " HTTP/1.1\r\n" +
+                                        "Host: " + dlinfoIntern.AddressToFile.Host + "\r\n" +
+                                        "Connection: Keep-alive\r\n\r\n";
+
+                // The receive loop waits until this many bytes are pending, so it sets the block
+                // size per read.
+                dlSocket.ReceiveBufferSize = 2000;
+
+                // Seeds the speed baseline with bytes already saved, so a resumed download does
+                // not report them as speed.
+                intDlAcumulator = (int)dlinfoIntern.DownloadedData;
+
+                // The first block carries the response headers and must have them removed.
+                isFirstPart = true;
+
+                SetDownloadPriority(dlinfoIntern.DownloadSpeedDelay);
+
+                dlSocket.Send(System.Text.Encoding.ASCII.GetBytes(strRequestToSend));
+
+                tmrAquireData = new System.Timers.Timer();
+                tmrAquireData.Elapsed += new ElapsedEventHandler(tmrAquireData_Elapsed);
+                tmrAquireData.Interval = 1000;
+                tmrAquireData.Start();
+            }
+        #endregion
+        #region Metode Private
+            private void tmrAquireData_Elapsed(object sender, ElapsedEventArgs e)
+            {
+                try
+                {
+                    if (OneSecReport != null)
+                    {
+                        long lngShCnt = 0;
+                        // Skipped when the size is unknown or nothing arrived this tick, which
+                        // avoids division by zero.
+                        if (dlinfoIntern.FileLength != -1 && ((int)dlinfoIntern.DownloadedData - intDlAcumulator) > 0)
+                        {
+                            // Remaining bytes over bytes per second: 4000 left at 1000 per tick
+                            // gives 4 seconds.
+                            lngShCnt = (int)(dlinfoIntern.FileLength - dlinfoIntern.DownloadedData) / ((int)dlinfoIntern.DownloadedData - intDlAcumulator);
+                        }
+                        else
+                        {
+                            lngShCnt = 0;
+                        }
+                        // Bytes this tick in KB to one decimal: 1536 bytes gives 1.5.
+                        OneSecReport(decimal.Round((decimal)(dlinfoIntern.DownloadedData - intDlAcumulator) / 1024, 1), (int)lngShCnt, dlinfoIntern);
+                        if (dlinfoIntern.DownloadedData > intDlAcumulator) intDlAcumulator = (int)dlinfoIntern.DownloadedData;
+                    }
+                        // Counts ticks as seconds even when nobody listens for reports.
+                        dlinfoIntern.ElapsedTime++;
+
+                        if (dlSocket.Available == 0 && dlinfoIntern.FileLength == -1) asycChecker++;
+                        if (asycChecker == 2)
+                        {
+                            ShiftDownloadState();
+
+                        }
+                }
+                catch { }
+            }
+            private void asyncReciveData()
+            {
+                try
+                {
+                    while (isDlding)
+                    {
+                        // Reads once a full buffer is pending, or once any data is pending near
+                        // the end where a full buffer would never come.
+                        if (dlSocket.Available == dlSocket.ReceiveBufferSize ||
+                            ((dlinfoIntern.FileLength - dlinfoIntern.DownloadedData) < dlSocket.ReceiveBufferSize && 
+                            dlSocket.Available > 0))
+                        {
+                            bytDatePrimite = new byte[dlSocket.Available];
+
+                            dlSocket.Receive(bytDatePrimite);
+
+                            if (isFirstPart)
+                            {
+                                ushort intStartData;
+                                //The HTTP Headers are removed from the first packet recived
+                                for (intStartData = 0; intStartData < bytDatePrimite.Length; intStartData++)
+                                {
+                                    // Looks for the blank line "\r\n\r\n" that ends the HTTP
+                                    // headers.
+                                    if (bytDatePrimite[intStartData] == 13 &&
+                                        bytDatePrimite[intStartData + 1] == 10 &&
+                                        bytDatePrimite[intStartData + 2] == 13 &&
+                                        bytDatePrimite[intStartData + 3] == 10)
+                                    {
+                                        break;
+                                    }
+                                }
+                                // Skips the four bytes of the blank line so data starts at the
+                                // body.
+                                intStartData += 4; //move the buffer offset after the Enter(s)
+                                //create a new byte[] packet only with the necessary data
+                                byte[] bytNewDate = new byte[bytDatePrimite.Length - intStartData];
+                                for (int i = intStartData; i < bytDatePrimite.Length; i++)
+                                {
+                                    bytNewDate[i - intStartData] = bytDatePrimite[i];
+                                }
+                                //report the result back to the class
+                                this.dlinfoIntern.DownloadedData += bytDatePrimite.Length - intStartData;
+                                bytDatePrimite = bytNewDate;
+                                isFirstPart = false;
+                            }
+                            else
+                            {
+                                this.dlinfoIntern.DownloadedData += bytDatePrimite.Length;
+                            }
+                            if (PacketDlEv != null)
+                            {
+                                PacketDlEv(bytDatePrimite, this);
+                            }
+                            // Reaching the expected length ends the download by flipping the
+                            // state.
+                            if (this.dlinfoIntern.DownloadedData == this.dlinfoIntern.FileLength)
+                            {
+                                ShiftDownloadState();
+                            }
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    throw new Exception(Settings.GetStringResx("UDManager_DownloadFile_mes2") + ex.Message);
+                }
+            }
+        #endregion
+
+        #region Metode Publice
+            public void SetDownloadPriority(int intDelaySpeed)
+            { 
+                this.dlinfoIntern.DownloadSpeedDelay = intDelaySpeed;
+            }
+            public void ShiftDownloadState()
+            {
+                // Toggles, so the same call pauses a running download and marks a paused one
+                // running.
+                isDlding = !isDlding;
+                if (tmrAquireData != null)
+                {
+                    if(tmrAquireData.Enabled) tmrAquireData.Stop();
+                }
+                bool isFinished = false;
+
+                // Unknown length counts as finished, since such a download stops only when data
+                // runs out.
+                if(dlinfoIntern.FileLength == dlinfoIntern.DownloadedData || dlinfoIntern.FileLength == -1)
+                {
+                    isFinished = true;
+                    tmrAquireData.Stop();
+                }
+
+                if (ShiftDownloadStateEv != null)
+                    ShiftDownloadStateEv(isDlding, isFinished, dlinfoIntern);
+                
+                if(dlinfoIntern.FileLength == -1)
+                {
+                    // Once an unknown-size download ends, its received amount becomes its length
+                    // before saving.
+                    dlinfoIntern.FileLength = dlinfoIntern.DownloadedData;
+                }
+
+                dlinfoIntern.SaveDownloadInfo();
+            }
+        #endregion
+    }
+}
