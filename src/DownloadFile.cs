@@ -2,7 +2,6 @@ using System;
 using System.Net.Sockets;
 using System.Timers;
 using System.Threading;
-using UDManagerDownload.resourcesFiles;
 
 namespace UDManager
 {
@@ -117,8 +116,7 @@ namespace UDManager
                                         "Host: " + dlinfoIntern.AddressToFile.Host + "\r\n" +
                                         "Connection: Keep-alive\r\n\r\n";
 
-                // The receive loop waits until this many bytes are pending, so it sets the block
-                // size per read.
+                // The socket's receive window, which bounds the block pending per read.
                 dlSocket.ReceiveBufferSize = 2000;
 
                 // Seeds the speed baseline with bytes already saved, so a resumed download does
@@ -180,11 +178,10 @@ namespace UDManager
                 {
                     while (isDlding)
                     {
-                        // Reads once a full buffer is pending, or once any data is pending near
-                        // the end where a full buffer would never come.
-                        if (dlSocket.Available == dlSocket.ReceiveBufferSize ||
-                            ((dlinfoIntern.FileLength - dlinfoIntern.DownloadedData) < dlSocket.ReceiveBufferSize && 
-                            dlSocket.Available > 0))
+                        // Waits the priority's delay between reads, then reads whatever is
+                        // pending.
+                        Thread.Sleep(dlinfoIntern.DownloadSpeedDelay);
+                        if (dlSocket.Available > 0)
                         {
                             bytDatePrimite = new byte[dlSocket.Available];
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Net.Sockets;
 using UDManager;
-using UDManagerDownload.resourcesFiles;
 using System.Net;
 using System.IO;
 

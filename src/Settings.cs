@@ -72,10 +72,19 @@ namespace UDManager
 		}
 		
 
+		/// <summary>
+		/// "UDManager Downloads" on the system drive, e.g. "C" from C:\Windows\system32; where
+		/// there is no system folder (Mono on Linux), in the user's home folder.
+		/// </summary>
+		private static string DownloadsRoot()
+		{
+			string systemFolder = Environment.GetFolderPath(Environment.SpecialFolder.System);
+			return Path.Combine(systemFolder == "" ? Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) : systemFolder[0] + @":\", "UDManager Downloads");
+		}
+
 		public static void initializeVariables()
 		{		
-			// Takes the drive letter of the system folder, e.g. "C" from C:\Windows\system32.
-			strUserDir = Environment.GetFolderPath(Environment.SpecialFolder.System)[0] + @":\UDManager Downloads\Temp";
+			strUserDir = Path.Combine(DownloadsRoot(), "Temp");
 
 			if(!Directory.Exists(strUserDir))
 				Directory.CreateDirectory(strUserDir);				
@@ -115,7 +124,7 @@ namespace UDManager
 				
 				strTempFolder = strUserDir;				
 				
-				strDlFolder = Environment.GetFolderPath(Environment.SpecialFolder.System)[0] + @":\UDManager Downloads";				
+				strDlFolder = DownloadsRoot();
 
 				string currentCulture = Thread.CurrentThread.CurrentCulture.Name;
 
