@@ -55,6 +55,7 @@ namespace UDManager
             // 
             // lblProduct
             // 
+            this.lblProduct.AutoSize = true;
             this.lblProduct.Location = new System.Drawing.Point(56, 21);
             this.lblProduct.Name = "lblProduct";
             this.lblProduct.Size = new System.Drawing.Size(200, 13);

@@ -663,13 +663,14 @@ namespace UDManager
         }
 
         /// <summary>
-        /// Only a user close is turned into hiding in the tray. Application.Exit and system
-        /// shutdown pass through and really close the window.
+        /// Only a user close is turned into hiding in the tray. Application.Exit, system
+        /// shutdown and the close after an aborted start (UDManager_Load) pass through and really
+        /// close the window.
         /// </summary>
         private void UDManager_FormClosing(object sender, FormClosingEventArgs e)
         {
 
-            if (e.CloseReason == CloseReason.UserClosing)
+            if (e.CloseReason == CloseReason.UserClosing && this.DialogResult != DialogResult.Abort)
             {
                 WindowState = FormWindowState.Minimized;
                 e.Cancel = true;
@@ -791,6 +792,7 @@ namespace UDManager
                 {
                     this.DialogResult = DialogResult.Abort;
                     this.Close();
+                    return;
                 }
                 else
                 {
@@ -826,6 +828,8 @@ namespace UDManager
             // Another instance hands over an address by creating Settings.auxUrlFile in the user
             // directory.
             fsWatch = new System.IO.FileSystemWatcher(Settings.strUserDir);
+            // Raises Created on this window's thread, which shows the dialog and adds the row.
+            fsWatch.SynchronizingObject = this;
             fsWatch.Created += new FileSystemEventHandler(fsWatch_Created);
             fsWatch.EnableRaisingEvents = true;
         }

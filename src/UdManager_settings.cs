@@ -73,9 +73,9 @@ namespace UDManager
         }
         bool determineIfIEIntegrated()
         {
-            // GetValue returns null only when the key is missing. If the key exists but the value
-            // does not, it returns "Not Found", which still counts as integrated here.
-            if (Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Internet Explorer\Extensions\" + GUID, "MenuText", "Not Found") == null || Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Internet Explorer\MenuExt\" + DisplayContext, "", "Not Found") == null) {
+            // Integrated when both keys exist, whatever values they hold. OpenSubKey, not
+            // GetValue, which under Mono returns its default for a missing key too.
+            if (Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Internet Explorer\Extensions\" + GUID) == null || Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\MenuExt\" + DisplayContext) == null) {
                 return false;
             }
             return true;
