@@ -178,9 +178,7 @@ namespace UDManager
                 {
                     while (isDlding)
                     {
-                        // Waits the priority's delay between reads, then reads whatever is
-                        // pending.
-                        Thread.Sleep(dlinfoIntern.DownloadSpeedDelay);
+                        // Reads whatever is pending, then waits the priority's delay below.
                         if (dlSocket.Available > 0)
                         {
                             bytDatePrimite = new byte[dlSocket.Available];
@@ -232,6 +230,7 @@ namespace UDManager
                                 ShiftDownloadState();
                             }
                         }
+                        Thread.Sleep(dlinfoIntern.DownloadSpeedDelay);
                     }
                 }
                 catch (Exception ex)

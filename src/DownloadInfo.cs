@@ -329,6 +329,8 @@ namespace UDManager
                 {
                     bolCanResume = false;
                 }
+                // Frees the connection: an open response holds one of the host's two.
+                hwrResponse.Close();
             }
             private void incarcaDateFTP(Uri DlAddress, ref bool bolCanResume, ref long lngFileLength)
             {

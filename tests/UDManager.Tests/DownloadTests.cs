@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+namespace UDManager.Tests
+{
+    public class DownloadTests
+    {
+        static DownloadPool StartPool(string name, ManualResetEventSlim finished)
+        {
+            DownloadPool pool = new DownloadPool();
+            pool.DLFinishedEV += delegate { finished.Set(); };
+            pool.AddtoPool(name);
+            return pool;
+        }
+
+        [Fact]
+        public void AnAddedDownloadIsFetchedWholeThroughThePool()
+        {
+            Files.Reset();
+            byte[] data = Files.Data(20000);
+            using (RangeServer server = new RangeServer())
+            using (ManualResetEventSlim finished = new ManualResetEventSlim())
+            {
+                DownloadFile added = new DownloadFile(new Uri(server.Add("files/a.bin", data)), Settings.DownloadPriority.Normal, Settings.strDlFolder);
+
+                Assert.Equal("bytes=0-0", server.Ranges[0]);
+                Assert.Equal(20000, new DownloadInfo("a.bin", false).FileLength);
+                Assert.True(new DownloadInfo("a.bin", false).CanResumeDownload);
+
+                StartPool(added.FileDownloadInfo.FileName, finished);
+                Assert.True(finished.Wait(30000));
+                // The data holds "\r\n\r\n" throughout: only the first block's header is cut.
+                Assert.Equal(data, File.ReadAllBytes(Files.Temp("a.bin")));
+                Assert.Equal(20000, new DownloadInfo("a.bin", false).DownloadedData);
+            }
+        }
+
+        [Fact]
+        public void TheOneSecondReportGivesSpeedElapsedAndEstimatedTime()
+        {
+            Files.Reset();
+            List<string> reports = new List<string>();
+            using (RangeServer server = new RangeServer { PauseAt = 10240 })
+            using (ManualResetEventSlim finished = new ManualResetEventSlim())
+            {
+                new DownloadFile(new Uri(server.Add("r.bin", Files.Data(20480))), Settings.DownloadPriority.Normal, Settings.strDlFolder);
+                DownloadPool pool = new DownloadPool();
+                pool.RealTimeDLInfo += (speed, estimated, elapsed, info) => { lock (reports) reports.Add(speed + "/" + estimated + "/" + elapsed); };
+                pool.DLFinishedEV += delegate { finished.Set(); };
+                pool.AddtoPool("r.bin");
+                Assert.True(Ui.Pump(() => reports.Count >= 2));
+                server.Resume();
+                Assert.True(finished.Wait(30000));
+
+                // Half came in the first second: 10 KB/s, one second left; then a paused second.
+                Assert.Equal(new[] { "10/1/0", "0/0/1" }, reports.GetRange(0, 2));
+            }
+        }
+
+        [Fact]
+        public void AStoppedDownloadIsSavedAndResumesWithRangeToAnIdenticalFile()
+        {
+            Files.Reset();
+            byte[] data = Files.Data(20000);
+            using (RangeServer server = new RangeServer { PauseAt = 8000 })
+            using (ManualResetEventSlim finished = new ManualResetEventSlim())
+            {
+                new DownloadFile(new Uri(server.Add("s.bin", data)), Settings.DownloadPriority.Normal, Settings.strDlFolder);
+                DownloadPool pool = StartPool("s.bin", finished);
+                Assert.True(Ui.Pump(() => File.Exists(Files.Temp("s.bin")) && new FileInfo(Files.Temp("s.bin")).Length == 8000));
+
+                pool.RemoveFromPool("s.bin");
+                Assert.Equal(8000, new DownloadInfo("s.bin", true).DownloadedData);
+
+                server.PauseAt = -1;
+                server.Resume();
+                pool.AddtoPool("s.bin");
+                Assert.True(finished.Wait(30000));
+                Assert.Equal("bytes=8000-20000", server.Ranges[server.Ranges.Count - 1]);
+                Assert.Equal(data, File.ReadAllBytes(Files.Temp("s.bin")));
+            }
+        }
+
+        [Fact]
+        public void AStateFileWhoseDataHasAnotherLengthIsDeletedWithItsData()
+        {
+            Files.Reset();
+            Files.SaveState("bad.bin", "http://127.0.0.1/bad.bin", 500, 1000, Settings.DownloadPriority.Normal);
+            File.WriteAllBytes(Files.Temp("bad.bin"), new byte[400]);
+
+            Assert.Throws<Exception>(() => new DownloadInfo("bad.bin", true));
+
+            Assert.False(File.Exists(Files.State("bad.bin")));
+            Assert.False(File.Exists(Files.Temp("bad.bin")));
+        }
+
+        [Fact]
+        public void ASecondDownloadOfTheSameNameIsNumberedOrCancelled()
+        {
+            Files.Reset();
+            using (RangeServer server = new RangeServer())
+            {
+                Uri address = new Uri(server.Add("d.bin", Files.Data(3000)));
+                new DownloadFile(address, Settings.DownloadPriority.Normal, Settings.strDlFolder);
+
+                List<string> asked = Ui.Answer(Ui.Click("OK"));
+                Assert.Equal("d(2).bin", new DownloadFile(address, Settings.DownloadPriority.Normal, Settings.strDlFolder).FileDownloadInfo.FileName);
+                Assert.Equal(new[] { "Present" }, asked);
+
+                Ui.Answer(Ui.Click("Cancel"));
+                Assert.Equal("Abort Download", Assert.Throws<Exception>(() => new DownloadInfo(address, Settings.DownloadPriority.Normal, Settings.strDlFolder)).Message);
+
+                // Another file of that name: renamed without asking, to the first free number.
+                asked = Ui.Answer(Ui.Click("Cancel"));
+                Uri other = new Uri(server.Add("other/d.bin", Files.Data(5000)));
+                Assert.Equal("d(3).bin", new DownloadInfo(other, Settings.DownloadPriority.Normal, Settings.strDlFolder).FileName);
+                Assert.Empty(asked);
+            }
+        }
+    }
+}
