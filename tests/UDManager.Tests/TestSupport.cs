@@ -225,7 +225,9 @@ namespace UDManager.Tests
                     answered.Add(form.Text);
                     if (steps[answered.Count - 1].Item2 != null)
                         steps[answered.Count - 1].Item2(form);
-                    button.PerformClick();
+                    // Clicked from the message loop, not in this tick: a click that opens
+                    // another modal form would keep the timer from ticking again.
+                    form.BeginInvoke(new MethodInvoker(button.PerformClick));
                     return;
                 }
             };
