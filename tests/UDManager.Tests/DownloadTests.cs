@@ -85,6 +85,26 @@ namespace UDManager.Tests
         }
 
         [Fact]
+        public void ARunningDownloadWaitsItsPrioritysDelayBetweenReads()
+        {
+            Files.Reset();
+            using (RangeServer server = new RangeServer { PauseAt = 5000 })
+            using (ManualResetEventSlim finished = new ManualResetEventSlim())
+            {
+                new DownloadFile(new Uri(server.Add("slow.bin", Files.Data(10000))), Settings.DownloadPriority.Normal, Settings.strDlFolder);
+                DownloadPool pool = StartPool("slow.bin", finished);
+                Assert.True(Ui.Pump(() => pool.DLFiles[0] != null && pool.GetFromPool("slow.bin").DownloadedData == 5000));
+
+                pool.SetDlPriority("slow.bin", (Settings.DownloadPriority)1500);
+                Thread.Sleep(100);
+                server.Resume();
+                Thread.Sleep(500);
+                Assert.Equal(5000, pool.GetFromPool("slow.bin").DownloadedData);
+                Assert.True(finished.Wait(30000));
+            }
+        }
+
+        [Fact]
         public void AStateFileWhoseDataHasAnotherLengthIsDeletedWithItsData()
         {
             Files.Reset();
