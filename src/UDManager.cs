@@ -635,9 +635,9 @@ namespace UDManager
                 restoreUDManagerToolStripMenuItem.Text = Settings.GetStringResx("UDManager_taskBarIco_cm_shState_show");
 
                 
+                ShowInTaskbar = false;
                 WindowState = FormWindowState.Minimized;
                 this.Visible = false;
-                ShowInTaskbar = false;
                
             }
         }
@@ -654,9 +654,9 @@ namespace UDManager
             else
             {
                 restoreUDManagerToolStripMenuItem.Text = Settings.GetStringResx("UDManager_taskBarIco_cm_shState_show");
+                ShowInTaskbar = false;
                 WindowState = FormWindowState.Minimized;
                 this.Visible = false;
-                ShowInTaskbar = false;
                 
             }
 
@@ -672,10 +672,13 @@ namespace UDManager
 
             if (e.CloseReason == CloseReason.UserClosing && this.DialogResult != DialogResult.Abort)
             {
+                ShowInTaskbar = false;
+                // Mono raises no Resize for a handle that ShowInTaskbar has just recreated, so the
+                // tray menu's text is set here.
+                restoreUDManagerToolStripMenuItem.Text = Settings.GetStringResx("UDManager_taskBarIco_cm_shState_show");
                 WindowState = FormWindowState.Minimized;
                 e.Cancel = true;
                 this.Hide();
-                ShowInTaskbar = false;
                 udManagerIcon.ShowBalloonTip(5, "UDManager Info", Settings.GetStringResx("UDManager_udToolBarIco"), ToolTipIcon.None);
 
             }
@@ -685,6 +688,8 @@ namespace UDManager
         private void Application_ThreadExit(object sender, EventArgs e)
         {
             dlPool.CleanPool();
+            // A tray icon still shown at the end can leave the process hanging under Mono.
+            udManagerIcon.Visible = false;
         }
 
 
@@ -784,6 +789,14 @@ namespace UDManager
         /// </summary>
         private void UDManager_Load(object sender, EventArgs e)
         {
+            // Mono raises Load again each time ShowInTaskbar recreates the window's handle: the
+            // window is loaded once, and the list's column headers are laid out again.
+            if (fsWatch != null)
+            {
+                lstwDownloads.BeginUpdate();
+                BeginInvoke(new MethodInvoker(lstwDownloads.EndUpdate));
+                return;
+            }
             Settings.initializeVariables();
             if (urlAux != "")
             {

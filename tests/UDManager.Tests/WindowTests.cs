@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
@@ -72,6 +73,66 @@ namespace UDManager.Tests
                 finally
                 {
                     Ui.Close(window);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether Mono's X window for the form is mapped: Visible can report false while it is.
+        /// </summary>
+        static bool Mapped(Form window)
+        {
+            Type hwnd = typeof(Form).Assembly.GetType("System.Windows.Forms.Hwnd");
+            object native = hwnd.GetMethod("ObjectFromHandle").Invoke(null, new object[] { window.Handle });
+            return (bool)hwnd.GetProperty("Mapped").GetValue(native);
+        }
+
+        [Fact]
+        public void ClosingHidesTheWindowInTheTrayItsMenuShowsItAndTheExitSavesARunningDownload()
+        {
+            Files.Reset();
+            using (RangeServer server = new RangeServer { PauseAt = 4000 })
+            {
+                Files.SaveState("t.bin", server.Add("t.bin", Files.Data(20000)), 0, 20000, Settings.DownloadPriority.Normal);
+                MainWindow window = Open();
+                try
+                {
+                    ToolStripMenuItem trayItem = Ui.Field<ToolStripMenuItem>(window, "restoreUDManagerToolStripMenuItem");
+                    window.Close();
+                    Ui.Pump(() => false, 0.5);
+                    Assert.False(window.IsDisposed);
+                    Assert.False(window.Visible || Mapped(window));
+                    Assert.Equal(en.UDManager_taskBarIco_cm_shState_show, trayItem.Text);
+
+                    trayItem.PerformClick();
+                    Ui.Pump(() => false, 0.5);
+                    Assert.True(window.Visible && Mapped(window));
+                    Assert.Equal(en.UDManager_taskBarIco_cm_shState_hide, trayItem.Text);
+
+                    Select(window, "t.bin");
+                    DoubleClick(window);
+                    DownloadPool pool = Ui.Field<DownloadPool>(window, "dlPool");
+                    Assert.True(Ui.Pump(() => pool.DLFiles[0] != null && pool.GetFromPool("t.bin").DownloadedData == 4000));
+                    // The ThreadExit handler that Load registers once; the end of the message loop raises it.
+                    EventHandler threadExit = (EventHandler)typeof(Application).GetField("ThreadExit", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                    threadExit.GetInvocationList().Single(handler => handler.Target == window).DynamicInvoke(null, EventArgs.Empty);
+                    Assert.False(Ui.Field<NotifyIcon>(window, "udManagerIcon").Visible);
+                }
+                finally
+                {
+                    Ui.Close(window);
+                }
+
+                Assert.Equal(new FileInfo(Files.Temp("t.bin")).Length.ToString(), File.ReadAllLines(Files.State("t.bin"))[4]);
+                MainWindow next = Open();
+                try
+                {
+                    Assert.Equal("Stopped", Row(next, "t.bin")[2]);
+                    Assert.Equal("3.9 KB / 19.5 KB", Row(next, "t.bin")[4]);
+                }
+                finally
+                {
+                    Ui.Close(next);
                 }
             }
         }
