@@ -36,7 +36,7 @@ namespace UDManager
                     if (lstW.InvokeRequired)
                     {
                         DlPositionInListCallback d = new DlPositionInListCallback(DlPositionInList);
-                        return (short)this.Invoke(d, new object[] { lstW, file });
+                        return (short)lstW.Invoke(d, new object[] { lstW, file });
                     }
                     for (short i = 0; i < lstW.Items.Count; i++)
                     {
@@ -62,7 +62,7 @@ namespace UDManager
                     if (lstW.InvokeRequired)
                     {
                         FileStateCallback d = new FileStateCallback(DlName);
-                        return (string)this.Invoke(d, new object[] { lstW, file_index });
+                        return (string)lstW.Invoke(d, new object[] { lstW, file_index });
                     }
                     else
                     {
@@ -87,7 +87,7 @@ namespace UDManager
                     if (lstW.InvokeRequired)
                     {
                         FileStateCallback d = new FileStateCallback(FileState);
-                        return (string)this.Invoke(d, new object[] { lstW, file_index});
+                        return (string)lstW.Invoke(d, new object[] { lstW, file_index});
                     }
                     else
                     {
@@ -115,7 +115,7 @@ namespace UDManager
                 if (lstwDownloads.InvokeRequired)
                 {
                     SetToDownloadedCallback d = new SetToDownloadedCallback(SetToDownloaded);
-                    this.Invoke(d, new object[] {strfilName });
+                    lstwDownloads.Invoke(d, new object[] {strfilName });
                 }
                 else
                 {
@@ -137,7 +137,7 @@ namespace UDManager
                 if (lbl.InvokeRequired)
                 {
                     SetTextToLabelCallback d = new SetTextToLabelCallback(SetTextToLabel);
-                    this.Invoke(d, new object[] { lbl, _text });
+                    lbl.Invoke(d, new object[] { lbl, _text });
                 }
                 else
                 {
@@ -153,7 +153,7 @@ namespace UDManager
                     if (lstW.InvokeRequired)
                     {
                         UpdateSubLstItemCallback d = new UpdateSubLstItemCallback(UpdateSubLstItem);
-                        this.Invoke(d, new object[] { lstW, index, sub_index, _value });
+                        lstW.Invoke(d, new object[] { lstW, index, sub_index, _value });
                     }
                     else
                     {
@@ -171,7 +171,7 @@ namespace UDManager
                 if (auxProgBar.InvokeRequired)
                 {
                     UpdateDlProgressInBarCallback d = new UpdateDlProgressInBarCallback(UpdateDlProgressInBar);
-                    this.Invoke(d, new object[] { auxProgBar, _value });
+                    auxProgBar.Invoke(d, new object[] { auxProgBar, _value });
                 }
                 else
                 {
@@ -333,7 +333,8 @@ namespace UDManager
               
             UpdateSubLstItem(ref lstwDownloads, DlPositionInList(lstwDownloads, file), 1, "100");
             UpdateSubLstItem(ref lstwDownloads, DlPositionInList(lstwDownloads, file), 4, ListRedeemer.FormatedDownloadProgress(dlInfo.DownloadedData, dlInfo.FileLength));
-            udManagerIcon.ShowBalloonTip(2000, "UDManager Report", Settings.GetStringResx("UDManager_mes2") + "\r\n" + file, ToolTipIcon.Info);
+            // Shown on the window's thread: this runs on the download's, where Mono's balloon never closes.
+            BeginInvoke(new MethodInvoker(delegate { udManagerIcon.ShowBalloonTip(2000, "UDManager Report", Settings.GetStringResx("UDManager_mes2") + "\r\n" + file, ToolTipIcon.Info); }));
          }
 
         #endregion
@@ -804,6 +805,7 @@ namespace UDManager
                 if (aux.DialogResult == DialogResult.Abort)
                 {
                     this.DialogResult = DialogResult.Abort;
+                    udManagerIcon.Visible = false;
                     this.Close();
                     return;
                 }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
@@ -69,6 +70,10 @@ namespace UDManager.Tests
                     Assert.True(Ui.Pump(() => Row(window, "w.bin").SequenceEqual(new[] { "w.bin", "100", "Finished", "Normal", "19.5 KB / 19.5 KB" })));
                     Assert.Equal(data, File.ReadAllBytes(Path.Combine(Settings.strDlFolder, "w.bin")));
                     Assert.False(File.Exists(Files.Temp("w.bin")));
+                    // Mono lists the finish balloon among the open forms: made on the window's thread, it closes.
+                    Assert.True(Ui.Pump(() => Application.OpenForms.Cast<Form>().Any(form => form != window && form.Text.Contains("w.bin"))));
+                    Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), form => form.InvokeRequired);
+                    Assert.True(Ui.Pump(() => Application.OpenForms.Count == 1));
                 }
                 finally
                 {
@@ -180,6 +185,36 @@ namespace UDManager.Tests
 
             Assert.True(Ui.Pump(() => window.IsDisposed));
             Assert.Equal(new[] { "Error" }, titles);
+            Assert.False(Ui.Field<NotifyIcon>(window, "udManagerIcon").Visible);
+        }
+
+        [Fact]
+        public void AStartWithAnAddressOpensTheAddDialogWithItAndADownloadEndingInLoadIsListedFinished()
+        {
+            Files.Reset();
+            byte[] data = Files.Data(20000);
+            using (RangeServer server = new RangeServer())
+            {
+                string address = server.Add("a.bin", data);
+                string shown = null;
+                Ui.Answer(Ui.Click("Insert", form => shown = Ui.Get<TextBox>(form, "txtAddress").Text));
+                MainWindow window = new MainWindow(address);
+                // Mono raises Load before the window's handle is given its thread: the download
+                // ends while Load still runs, and the pool's thread reaches the list then.
+                string target = Path.Combine(Settings.strDlFolder, "a.bin");
+                window.Load += delegate { Assert.True(SpinWait.SpinUntil(() => File.Exists(target), 30000)); Thread.Sleep(500); };
+                try
+                {
+                    window.Show();
+                    Assert.Equal(address, shown);
+                    Assert.True(Ui.Pump(() => Row(window, "a.bin").SequenceEqual(new[] { "a.bin", "100", "Finished", "Normal", "19.5 KB / 19.5 KB" })));
+                    Assert.Equal(data, File.ReadAllBytes(target));
+                }
+                finally
+                {
+                    Ui.Close(window);
+                }
+            }
         }
 
         [Fact]
