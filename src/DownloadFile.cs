@@ -36,10 +36,14 @@ namespace UDManager
         private bool            isDlding;
         private bool            isFirstPart;
         /// <summary>
+        /// The first blocks read before the blank line that ends the HTTP headers has come.
+        /// </summary>
+        private byte[]          bytHeaderPart;
+        /// <summary>
         /// Holds the downloaded byte count at the previous report, so the difference per tick is
         /// the speed.
         /// </summary>
-        private int                  intDlAcumulator;
+        private long                 intDlAcumulator;
 
         /// <summary>
         /// Counts ticks with no pending data on a download of unknown length; two such ticks end
@@ -121,10 +125,11 @@ namespace UDManager
 
                 // Seeds the speed baseline with bytes already saved, so a resumed download does
                 // not report them as speed.
-                intDlAcumulator = (int)dlinfoIntern.DownloadedData;
+                intDlAcumulator = dlinfoIntern.DownloadedData;
 
                 // The first block carries the response headers and must have them removed.
                 isFirstPart = true;
+                bytHeaderPart = new byte[0];
 
                 SetDownloadPriority(dlinfoIntern.DownloadSpeedDelay);
 
@@ -146,11 +151,11 @@ namespace UDManager
                         long lngShCnt = 0;
                         // Skipped when the size is unknown or nothing arrived this tick, which
                         // avoids division by zero.
-                        if (dlinfoIntern.FileLength != -1 && ((int)dlinfoIntern.DownloadedData - intDlAcumulator) > 0)
+                        if (dlinfoIntern.FileLength != -1 && (dlinfoIntern.DownloadedData - intDlAcumulator) > 0)
                         {
                             // Remaining bytes over bytes per second: 4000 left at 1000 per tick
                             // gives 4 seconds.
-                            lngShCnt = (int)(dlinfoIntern.FileLength - dlinfoIntern.DownloadedData) / ((int)dlinfoIntern.DownloadedData - intDlAcumulator);
+                            lngShCnt = (dlinfoIntern.FileLength - dlinfoIntern.DownloadedData) / (dlinfoIntern.DownloadedData - intDlAcumulator);
                         }
                         else
                         {
@@ -158,7 +163,7 @@ namespace UDManager
                         }
                         // Bytes this tick in KB to one decimal: 1536 bytes gives 1.5.
                         OneSecReport(decimal.Round((decimal)(dlinfoIntern.DownloadedData - intDlAcumulator) / 1024, 1), (int)lngShCnt, dlinfoIntern);
-                        if (dlinfoIntern.DownloadedData > intDlAcumulator) intDlAcumulator = (int)dlinfoIntern.DownloadedData;
+                        if (dlinfoIntern.DownloadedData > intDlAcumulator) intDlAcumulator = dlinfoIntern.DownloadedData;
                     }
                         // Counts ticks as seconds even when nobody listens for reports.
                         dlinfoIntern.ElapsedTime++;
@@ -187,9 +192,15 @@ namespace UDManager
 
                             if (isFirstPart)
                             {
+                                // Headers cut off by the end of a block are searched again
+                                // with the next block.
+                                byte[] bytHeaderAndData = new byte[bytHeaderPart.Length + bytDatePrimite.Length];
+                                bytHeaderPart.CopyTo(bytHeaderAndData, 0);
+                                bytDatePrimite.CopyTo(bytHeaderAndData, bytHeaderPart.Length);
+                                bytDatePrimite = bytHeaderAndData;
                                 ushort intStartData;
                                 //The HTTP Headers are removed from the first packet recived
-                                for (intStartData = 0; intStartData < bytDatePrimite.Length; intStartData++)
+                                for (intStartData = 0; intStartData + 3 < bytDatePrimite.Length; intStartData++)
                                 {
                                     // Looks for the blank line "\r\n\r\n" that ends the HTTP
                                     // headers.
@@ -200,6 +211,11 @@ namespace UDManager
                                     {
                                         break;
                                     }
+                                }
+                                if (intStartData + 3 >= bytDatePrimite.Length)
+                                {
+                                    bytHeaderPart = bytDatePrimite;
+                                    continue;
                                 }
                                 // Skips the four bytes of the blank line so data starts at the
                                 // body.

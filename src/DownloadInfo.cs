@@ -236,6 +236,7 @@ namespace UDManager
                     }
                     catch (Exception ex)
                     {
+                            strFileName = strFileToResume;
                             // Any read or parse failure deletes both the state file and the
                             // partial data, so a broken download cannot be resumed and must start
                             // over.
@@ -319,9 +320,8 @@ namespace UDManager
                     lngFileLength = hwrResponse.ContentLength;
                 }
                 
-                // Both 206 and 200 set resume support, so any successful reply counts as
-                // resumable.
-                if (hwrResponse.StatusCode == HttpStatusCode.PartialContent || hwrResponse.StatusCode == HttpStatusCode.OK)
+                // Only a 206 shows that ranges are honoured: a 200 sends the whole file again.
+                if (hwrResponse.StatusCode == HttpStatusCode.PartialContent)
                 {
                     bolCanResume = true;
                 }

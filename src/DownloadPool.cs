@@ -50,9 +50,8 @@ namespace UDManager
         {
             get
             {
-                // One less than the free array slots, so with nrMaxDLs 5 and two downloads running
-                // this reports 2, not 3.
-                return (short)((int)Settings.nrMaxDLs - this.curDlThrindex - 1);
+                // The free array slots, so with nrMaxDLs 5 and two downloads running this reports 3.
+                return (short)((int)Settings.nrMaxDLs - this.curDlThrindex);
             }
         }
 
@@ -82,15 +81,18 @@ namespace UDManager
             this.dlFiles = new DownloadFile[(int)Settings.nrMaxDLs];
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void AddtoPool(string strFileToDl)
         {
-            // The slot index is claimed inside asyncDlFct, not here, so two calls made before the
-            // first thread starts would both store their thread in the same slot.
+            // The slot is claimed and filled here, under the pool's lock, so calls made in quick
+            // succession each get their own and a removal cannot shift it half filled.
             this.dlThreads[this.curDlThrindex] = new Thread(new ThreadStart(asyncDlFct));
             this.dlThreads[this.curDlThrindex].Name = strFileToDl;
-            this.dlThreads[this.curDlThrindex].Start();
+            this.dlFiles[this.curDlThrindex] = new DownloadFile(strFileToDl);
+            this.dlThreads[this.curDlThrindex++].Start();
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void RemoveFromPool(string strFileToRemove)
         {
             for (int i = 0; i < this.curDlThrindex; ++i)
@@ -120,14 +122,15 @@ namespace UDManager
 
         private void asyncDlFct()
         {
-            // Post-increment: this download takes the current count as its slot and the count
-            // grows by one.
-            int curIndx = this.curDlThrindex++;
-            this.dlFiles[curIndx] = new DownloadFile(Thread.CurrentThread.Name);
-            this.dlFiles[curIndx].PacketDlEv += new DownloadFile.PacketDownloaded_handler(DownloadPool_PacketDlEv);
-            this.dlFiles[curIndx].ShiftDownloadStateEv += new DownloadFile.DownloadState_handler(DownloadPool_ShiftDownloadStateEv);
-            this.dlFiles[curIndx].OneSecReport += new DownloadFile.OneSecReport_handler(DownloadPool_OneSecReport);
-            this.dlFiles[curIndx].StartDownload();
+            // AddtoPool filled this thread's slot; a removal may have shifted it since, so it is
+            // found by the thread's name.
+            DownloadFile dlFile;
+            lock (this)
+                dlFile = this.dlFiles[this.indexOfFileDl(Thread.CurrentThread.Name)];
+            dlFile.PacketDlEv += new DownloadFile.PacketDownloaded_handler(DownloadPool_PacketDlEv);
+            dlFile.ShiftDownloadStateEv += new DownloadFile.DownloadState_handler(DownloadPool_ShiftDownloadStateEv);
+            dlFile.OneSecReport += new DownloadFile.OneSecReport_handler(DownloadPool_OneSecReport);
+            dlFile.StartDownload();
 
             // Every running download gets count * 5, so adding a download lowers everyone's
             // setting together.
@@ -148,8 +151,8 @@ namespace UDManager
             if (!isFinish || this.DLFinishedEv == null)
                 return;
             this.DLFinishedEv(dlFileInfo.FileName, dlFileInfo.DownloadDirectory, dlFileInfo.TempDirectory, dlFileInfo);
-            // Removal runs on the download's own thread, so the Abort inside RemoveFromPool may
-            // end the thread running this handler.
+            // Removal runs on the download's receive (or timer) thread, not on the pool's thread
+            // that RemoveFromPool aborts.
             this.RemoveFromPool(dlFileInfo.FileName);
         }
 

@@ -27,7 +27,7 @@ namespace UDManager
                 // return -1 and Remove throw, which ends in the fallback.
                 string name = fileName.Remove(0, fileName.LastIndexOf("."));
                 // Executables have no shared registry icon, so system icon 2 is used.
-                if (name == ".exe")
+                if (name.ToLower() == ".exe")
                 {
                     Icon icon = GetSysIcon(2);
                     return ImageFromIcon(ref icon);
@@ -38,13 +38,15 @@ namespace UDManager
                 if (oldCfu != null)
                 {
                     string fileClass = oldCfu.GetValue("").ToString();
+                    oldCfu.Close();
 
                     oldCfu = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(fileClass);
                     if (oldCfu != null)
-                        oldCfu = oldCfu.OpenSubKey("DefaultIcon");
+                        using (Microsoft.Win32.RegistryKey classKey = oldCfu) oldCfu = classKey.OpenSubKey("DefaultIcon");
                     if (oldCfu != null)
                     {
                         string strIconInfo = oldCfu.GetValue("").ToString();
+                        oldCfu.Close();
 
                         // DefaultIcon reads "path,index"; a value without a comma throws on
                         // strIconParams[1] and ends in the fallback.
@@ -75,8 +77,12 @@ namespace UDManager
             imageList.ImageSize = icon.Size;
             imageList.Images.Add(icon);
             Image image = imageList.Images[0];
-            // The image comes from the ImageList, so the icon can be disposed before returning.
+            imageList.Dispose();
+            // The image comes from the ImageList, so the icon can be disposed before returning;
+            // an icon made from a handle does not own it, so the handle is destroyed here.
+            IntPtr iconHandle = icon.Handle;
             icon.Dispose();
+            DestroyIcon(iconHandle);
             return image;
         }
     }

@@ -98,13 +98,12 @@ namespace UDManager
 					// next three lines are the download folder, the temp folder and the language,
 					// in that order.
 					sr.ReadLine();
-					// A missing line reads as null, not "", so a file shorter than four lines
-					// passes these checks.
-					if((strDlFolder = sr.ReadLine()) == "")
+					// A missing line reads as null, which fails these checks like an empty one.
+					if(String.IsNullOrEmpty(strDlFolder = sr.ReadLine()))
 						throw new Exception();
-					if((strTempFolder = sr.ReadLine()) == "")
+					if(String.IsNullOrEmpty(strTempFolder = sr.ReadLine()))
 						throw new Exception();
-						if((strLanguage = sr.ReadLine()) == "")
+						if(String.IsNullOrEmpty(strLanguage = sr.ReadLine()))
 						throw new Exception();			
 					sr.Close();
                 }
@@ -126,13 +125,13 @@ namespace UDManager
 				
 				strDlFolder = DownloadsRoot();
 
-				string currentCulture = Thread.CurrentThread.CurrentCulture.Name;
+				string currentCulture = Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName;
 
-				// Any culture other than en, ro or de leaves strLanguage unset, so no
-				// ResourceManager is created and GetStringResx returns "".
+				// Any culture other than ro or de, the invariant one too, gets English.
 				switch(currentCulture.Substring(0, 2))
 				{
 					case "en":
+					default:
 					{
 						strLanguage = "English";
 						break;

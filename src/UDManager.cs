@@ -270,11 +270,12 @@ namespace UDManager
                     SetTextToLabel(ref lblSpeed, dlSpeed.ToString() + " KB/s");
                     SetTextToLabel(ref lblElapsedTime, formatedTimeFromSec(elapsedTime));
                     SetTextToLabel(ref lblEstimatedTime, formatedTimeFromSec(estimatedTime));
-                    // Zero speeds are not plotted, so stalls leave no point on the graph.
+                    // Zero speeds are not plotted, so stalls leave no point on the graph. The chart
+                    // is changed on the window's thread; this runs on the download's timer.
                     if (dlSpeed > 0)
                     {
                         
-                        perfChartDL.AddValue(dlSpeed);
+                        perfChartDL.BeginInvoke(new MethodInvoker(delegate { perfChartDL.AddValue(dlSpeed); }));
                     }
                     if (dlInfo.FileLength != -1)
                     {
@@ -1208,7 +1209,7 @@ namespace UDManager
             this.progBar.Location = new System.Drawing.Point(115, 9);
             this.progBar.Name = "progBar";
             this.progBar.Size = new System.Drawing.Size(495, 19);
-            this.progBar.Style = System.Windows.Forms.ProgressBarStyle.Marquee;
+            this.progBar.Style = System.Windows.Forms.ProgressBarStyle.Continuous;
             this.progBar.TabIndex = 2;
             // 
             // label2

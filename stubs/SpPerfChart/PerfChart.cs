@@ -64,7 +64,7 @@ namespace SpPerfChart
         public int TimerInterval { get; set; }
 
         /// <summary>
-        /// Adds a value at the right edge; callers may be on any thread.
+        /// Adds a value at the right edge; called on the control's thread.
         /// </summary>
         public void AddValue(decimal value)
         {
@@ -75,13 +75,7 @@ namespace SpPerfChart
                 if (values.Count > Width / valueSpacing + 2)
                     values.RemoveAt(values.Count - 1);
             }
-            if (InvokeRequired)
-            {
-                if (IsHandleCreated)
-                    BeginInvoke(new MethodInvoker(Invalidate));
-            }
-            else
-                Invalidate();
+            Invalidate();
         }
 
         protected override void OnPaint(PaintEventArgs e)

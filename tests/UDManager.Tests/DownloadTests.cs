@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace UDManager.Tests
@@ -25,17 +30,52 @@ namespace UDManager.Tests
             using (ManualResetEventSlim finished = new ManualResetEventSlim())
             {
                 DownloadFile added = new DownloadFile(new Uri(server.Add("files/a.bin", data)), Settings.DownloadPriority.Normal, Settings.strDlFolder);
+                new DownloadFile(new Uri(server.Add("b.bin", data)), Settings.DownloadPriority.Normal, Settings.strDlFolder);
 
                 Assert.Equal("bytes=0-0", server.Ranges[0]);
                 Assert.Equal(20000, new DownloadInfo("a.bin", false).FileLength);
                 Assert.True(new DownloadInfo("a.bin", false).CanResumeDownload);
 
-                StartPool(added.FileDownloadInfo.FileName, finished);
-                Assert.True(finished.Wait(30000));
+                // Two added at once each get their own slot, and each leaves the pool when done.
+                DownloadPool pool = StartPool(added.FileDownloadInfo.FileName, finished);
+                pool.AddtoPool("b.bin");
+                Assert.Equal("a.bin", pool.GetFromPool("a.bin").FileName);
+                Assert.Equal("b.bin", pool.GetFromPool("b.bin").FileName);
+                Assert.True(Ui.Pump(() => pool.GetFromPool("a.bin").FileName == null && pool.GetFromPool("b.bin").FileName == null));
+                Assert.True(finished.IsSet);
                 // The data holds "\r\n\r\n" throughout: only the first block's header is cut.
                 Assert.Equal(data, File.ReadAllBytes(Files.Temp("a.bin")));
+                Assert.Equal(data, File.ReadAllBytes(Files.Temp("b.bin")));
                 Assert.Equal(20000, new DownloadInfo("a.bin", false).DownloadedData);
             }
+        }
+
+        [Fact]
+        public void HeadersThatArriveInTwoBlocksAreCutWhole()
+        {
+            Files.Reset();
+            byte[] data = Files.Data(3000);
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task.Run(() =>
+            {
+                using (Socket client = listener.AcceptSocket())
+                {
+                    client.Receive(new byte[4096]);
+                    // The blank line that ends the headers is cut in two.
+                    client.Send(Encoding.ASCII.GetBytes("HTTP/1.1 206 Partial Content\r\nContent-Range: bytes 0-2999/3000\r\nContent-Length: 3000\r\n\r"));
+                    Thread.Sleep(500);
+                    client.Send(Encoding.ASCII.GetBytes("\n").Concat(data).ToArray());
+                }
+            });
+            Files.SaveState("h.bin", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/h.bin", 0, 3000, Settings.DownloadPriority.Normal);
+            using (ManualResetEventSlim finished = new ManualResetEventSlim())
+            {
+                StartPool("h.bin", finished);
+                Assert.True(finished.Wait(30000));
+                Assert.Equal(data, File.ReadAllBytes(Files.Temp("h.bin")));
+            }
+            listener.Stop();
         }
 
         [Fact]
@@ -81,6 +121,15 @@ namespace UDManager.Tests
                 Assert.True(finished.Wait(30000));
                 Assert.Equal("bytes=8000-20000", server.Ranges[server.Ranges.Count - 1]);
                 Assert.Equal(data, File.ReadAllBytes(Files.Temp("s.bin")));
+            }
+
+            // A server that answers a range with the whole file cannot resume: refused, nothing
+            // saved.
+            using (RangeServer server = new RangeServer { IgnoresRange = true })
+            {
+                Assert.Equal(en.UDManager_DownloadFile_mes1, Assert.Throws<Exception>(() =>
+                    new DownloadFile(new Uri(server.Add("whole.bin", data)), Settings.DownloadPriority.Normal, Settings.strDlFolder)).Message);
+                Assert.False(File.Exists(Files.State("whole.bin")));
             }
         }
 

@@ -38,6 +38,17 @@ namespace UDManager.Tests
                 Files.Reset();
                 Assert.Equal("Romana", Settings.strLanguage);
                 Assert.Equal("Ajutor", Settings.GetStringResx("UDManager_helpToolStripMenuItem"));
+
+                // Any other culture, the invariant one too, gets English, and the next start
+                // reads it back.
+                foreach (CultureInfo other in new[] { new CultureInfo("fr-FR"), CultureInfo.InvariantCulture })
+                {
+                    Thread.CurrentThread.CurrentCulture = other;
+                    Files.Reset();
+                    Settings.initializeVariables();
+                    Assert.Equal("English", Settings.strLanguage);
+                    Assert.Equal("Help", Settings.GetStringResx("UDManager_helpToolStripMenuItem"));
+                }
             }
             finally
             {

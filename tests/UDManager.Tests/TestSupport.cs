@@ -14,8 +14,8 @@ using Xunit;
 namespace UDManager.Tests
 {
     /// <summary>
-    /// Serves byte arrays on 127.0.0.1 and honours Range. With PauseAt set, a body stops after
-    /// that many bytes until Resume.
+    /// Serves byte arrays on 127.0.0.1 and honours Range, unless IgnoresRange. With PauseAt set,
+    /// a body stops after that many bytes until Resume.
     /// </summary>
     sealed class RangeServer : IDisposable
     {
@@ -24,6 +24,7 @@ namespace UDManager.Tests
         readonly ManualResetEventSlim resume = new ManualResetEventSlim();
         public readonly List<string> Ranges = new List<string>();
         public int PauseAt = -1;
+        public bool IgnoresRange;
         readonly string prefix;
 
         public RangeServer()
@@ -75,7 +76,7 @@ namespace UDManager.Tests
                 lock (Ranges)
                     Ranges.Add(range);
                 int from = 0, to = data.Length - 1;
-                if (range != null)
+                if (range != null && !IgnoresRange)
                 {
                     string[] bounds = range.Substring("bytes=".Length).Split('-');
                     from = int.Parse(bounds[0]);
@@ -171,6 +172,8 @@ namespace UDManager.Tests
         static Ui()
         {
             WindowsFormsSynchronizationContext.AutoInstall = false;
+            // As Program.Main: Mono then draws with its visual styles theme.
+            Application.EnableVisualStyles();
         }
 
         /// <summary>

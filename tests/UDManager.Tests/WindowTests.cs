@@ -279,6 +279,53 @@ namespace UDManager.Tests
         }
 
         [Fact]
+        public void TheSelectedDownloadsSpeedGraphAndProgressBarAreShownOnTheWindowsThread()
+        {
+            Files.Reset();
+            using (RangeServer server = new RangeServer { PauseAt = 10000 })
+            {
+                Files.SaveState("g.bin", server.Add("g.bin", Files.Data(20000)), 0, 20000, Settings.DownloadPriority.Normal);
+                MainWindow window = Open();
+                try
+                {
+                    int windowThread = Thread.CurrentThread.ManagedThreadId;
+                    List<int> graphThreads = new List<int>();
+                    SpPerfChart.PerfChart graph = Ui.Field<SpPerfChart.PerfChart>(window, "perfChartDL");
+                    graph.Invalidated += delegate { lock (graphThreads) graphThreads.Add(Thread.CurrentThread.ManagedThreadId); };
+                    TabControl tabs = Ui.Field<TabControl>(window, "tabControl1");
+                    tabs.SelectedIndex = 1;
+                    Select(window, "g.bin");
+                    DoubleClick(window);
+
+                    Assert.True(Ui.Pump(() => Ui.Field<Label>(window, "lblSpeed").Text == "9.8 KB/s"));
+                    Ui.Pump(() => false, 0.5);
+                    lock (graphThreads)
+                        Assert.Equal(new[] { windowThread }, graphThreads.Distinct());
+
+                    // Half of the bar is filled on the screen.
+                    tabs.SelectedIndex = 0;
+                    Ui.Pump(() => false, 0.3);
+                    ProgressBar bar = Ui.Field<ProgressBar>(window, "progBar");
+                    Assert.Equal(50, bar.Value);
+                    using (System.Drawing.Bitmap shot = new System.Drawing.Bitmap(bar.Width, bar.Height))
+                    {
+                        using (System.Drawing.Graphics screen = System.Drawing.Graphics.FromImage(shot))
+                            screen.CopyFromScreen(bar.PointToScreen(System.Drawing.Point.Empty), System.Drawing.Point.Empty, bar.Size);
+                        System.Drawing.Color filled = shot.GetPixel(bar.Width / 10, bar.Height / 2);
+                        Assert.Equal(filled, shot.GetPixel(bar.Width * 4 / 10, bar.Height / 2));
+                        Assert.NotEqual(filled, shot.GetPixel(bar.Width * 6 / 10, bar.Height / 2));
+                        Assert.NotEqual(filled, shot.GetPixel(bar.Width * 9 / 10, bar.Height / 2));
+                    }
+                    DoubleClick(window);
+                }
+                finally
+                {
+                    Ui.Close(window);
+                }
+            }
+        }
+
+        [Fact]
         public void RemoveYesDeletesTheDataAndNoOnlyTheStateFileAndTheRow()
         {
             Files.Reset();
