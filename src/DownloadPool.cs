@@ -51,7 +51,7 @@ namespace UDManager
             get
             {
                 // The free array slots, so with nrMaxDLs 5 and two downloads running this reports 3.
-                return (short)((int)Settings.nrMaxDLs - this.curDlThrindex);
+                return (short)(Settings.nrMaxDLs - this.curDlThrindex);
             }
         }
 
@@ -77,8 +77,8 @@ namespace UDManager
 
         public DownloadPool()
         {
-            this.dlThreads = new Thread[(int)Settings.nrMaxDLs];
-            this.dlFiles = new DownloadFile[(int)Settings.nrMaxDLs];
+            this.dlThreads = new Thread[Settings.nrMaxDLs];
+            this.dlFiles = new DownloadFile[Settings.nrMaxDLs];
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]
@@ -134,8 +134,8 @@ namespace UDManager
 
             // Every running download gets count * 5, so adding a download lowers everyone's
             // setting together.
-            for (short i = 0; (int)i < this.curDlThrindex; ++i)
-                this.dlFiles[(int)i].SetDownloadPriority(this.curDlThrindex * 5);
+            for (int i = 0; i < this.curDlThrindex; ++i)
+                this.dlFiles[i].SetDownloadPriority(this.curDlThrindex * 5);
         }
 
         private void DownloadPool_OneSecReport(decimal dlSpeed, int estimatedTime, DownloadInfo dlFileinfo)

@@ -704,7 +704,7 @@ namespace UDManager
         {
             if (seconds == 0)
                 return "0 s";
-            TimeSpan span = TimeSpan.FromSeconds((double)seconds);
+            TimeSpan span = TimeSpan.FromSeconds(seconds);
             string result = "";
             if (span.TotalSeconds > 60)
             {
