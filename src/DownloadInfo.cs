@@ -112,28 +112,27 @@ namespace UDManager
 
                 this.strDlLocation = strDlLocatLocal;
 
-                Uri uriTmpUri = dlAddress;
-                this.uriAbsoluteDLAddress = uriTmpUri;
+                this.uriAbsoluteDLAddress = dlAddress;
 
                 // The file name is the last path segment of the address; for an address ending in
                 // "/" it is that empty-free segment "/" itself.
-                this.strFileName = uriTmpUri.Segments[uriTmpUri.Segments.Length - 1];
+                this.strFileName = dlAddress.Segments[dlAddress.Segments.Length - 1];
                 this.lngDldedData = 0;
                 this.intTimeElapsed = 0;
 
                 // Asks the server for size and resume support before the duplicate check, because
                 // Compare below matches on FileLength.
-                incarcaDateHttp(uriTmpUri 
+                incarcaDateHttp(dlAddress 
                                                 , ref bolCanDlResume 
                                                 , ref lngFileLength);
                 this.intDlSpeedDelay = (int)priority;
                 // A state file with the same name means this file was downloaded or started
                 // before; a fresh download must not overwrite it.
-                if(isDataFilePresent(uriTmpUri.Segments[uriTmpUri.Segments.Length - 1]))
+                if(isDataFilePresent(dlAddress.Segments[dlAddress.Segments.Length - 1]))
                 {
                     // Loading without the authenticity check only reads the old state; equal
                     // directory, name and length mean it is the same download.
-                    if (Compare(new DownloadInfo(uriTmpUri.Segments[uriTmpUri.Segments.Length - 1], false)))
+                    if (Compare(new DownloadInfo(dlAddress.Segments[dlAddress.Segments.Length - 1], false)))
                     {
                         if (System.Windows.Forms.MessageBox.Show(Settings.GetStringResx("UDManager_DlInfo_mes1_bod"), "Present",
                             System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Asterisk)
@@ -214,8 +213,7 @@ namespace UDManager
                         srFisDate.ReadLine();
                         strTmpFolder = srFisDate.ReadLine();
                         strDlLocation = srFisDate.ReadLine();
-                        Uri aux = new Uri(srFisDate.ReadLine());
-                        uriAbsoluteDLAddress = aux;
+                        uriAbsoluteDLAddress = new Uri(srFisDate.ReadLine());
                         lngDldedData = long.Parse(srFisDate.ReadLine());
                         bolCanDlResume = bool.Parse(srFisDate.ReadLine());
                         lngFileLength = long.Parse(srFisDate.ReadLine());
