@@ -43,13 +43,13 @@ namespace UDManager
         /// Holds the downloaded byte count at the previous report, so the difference per tick is
         /// the speed.
         /// </summary>
-        private long                 intDlAcumulator;
+        private long                 lngDlAcumulator;
 
         /// <summary>
         /// Counts ticks with no pending data on a download of unknown length; two such ticks end
         /// it.
         /// </summary>
-        private int                  asycChecker = 0;
+        private int                  intIdleTicks = 0;
         private System.Timers.Timer  tmrAquireData;
 
             public DownloadFile(string strFile)
@@ -125,7 +125,7 @@ namespace UDManager
 
                 // Seeds the speed baseline with bytes already saved, so a resumed download does
                 // not report them as speed.
-                intDlAcumulator = dlinfoIntern.DownloadedData;
+                lngDlAcumulator = dlinfoIntern.DownloadedData;
 
                 // The first block carries the response headers and must have them removed.
                 isFirstPart = true;
@@ -148,28 +148,28 @@ namespace UDManager
                 {
                     if (OneSecReport != null)
                     {
-                        long lngShCnt = 0;
+                        long lngEstimatedTime = 0;
                         // Skipped when the size is unknown or nothing arrived this tick, which
                         // avoids division by zero.
-                        if (dlinfoIntern.FileLength != -1 && (dlinfoIntern.DownloadedData - intDlAcumulator) > 0)
+                        if (dlinfoIntern.FileLength != -1 && (dlinfoIntern.DownloadedData - lngDlAcumulator) > 0)
                         {
                             // Remaining bytes over bytes per second: 4000 left at 1000 per tick
                             // gives 4 seconds.
-                            lngShCnt = (dlinfoIntern.FileLength - dlinfoIntern.DownloadedData) / (dlinfoIntern.DownloadedData - intDlAcumulator);
+                            lngEstimatedTime = (dlinfoIntern.FileLength - dlinfoIntern.DownloadedData) / (dlinfoIntern.DownloadedData - lngDlAcumulator);
                         }
                         else
                         {
-                            lngShCnt = 0;
+                            lngEstimatedTime = 0;
                         }
                         // Bytes this tick in KB to one decimal: 1536 bytes gives 1.5.
-                        OneSecReport(decimal.Round((decimal)(dlinfoIntern.DownloadedData - intDlAcumulator) / 1024, 1), (int)lngShCnt, dlinfoIntern);
-                        if (dlinfoIntern.DownloadedData > intDlAcumulator) intDlAcumulator = dlinfoIntern.DownloadedData;
+                        OneSecReport(decimal.Round((decimal)(dlinfoIntern.DownloadedData - lngDlAcumulator) / 1024, 1), (int)lngEstimatedTime, dlinfoIntern);
+                        if (dlinfoIntern.DownloadedData > lngDlAcumulator) lngDlAcumulator = dlinfoIntern.DownloadedData;
                     }
                         // Counts ticks as seconds even when nobody listens for reports.
                         dlinfoIntern.ElapsedTime++;
 
-                        if (dlSocket.Available == 0 && dlinfoIntern.FileLength == -1) asycChecker++;
-                        if (asycChecker == 2)
+                        if (dlSocket.Available == 0 && dlinfoIntern.FileLength == -1) intIdleTicks++;
+                        if (intIdleTicks == 2)
                         {
                             ShiftDownloadState();
 
