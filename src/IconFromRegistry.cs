@@ -34,19 +34,19 @@ namespace UDManager
                 }
                 // The extension key's default value names the file class whose DefaultIcon holds
                 // the icon.
-                Microsoft.Win32.RegistryKey oldCfu = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(name);
-                if (oldCfu != null)
+                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(name);
+                if (key != null)
                 {
-                    string fileClass = oldCfu.GetValue("").ToString();
-                    oldCfu.Close();
+                    string fileClass = key.GetValue("").ToString();
+                    key.Close();
 
-                    oldCfu = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(fileClass);
-                    if (oldCfu != null)
-                        using (Microsoft.Win32.RegistryKey classKey = oldCfu) oldCfu = classKey.OpenSubKey("DefaultIcon");
-                    if (oldCfu != null)
+                    key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(fileClass);
+                    if (key != null)
+                        using (Microsoft.Win32.RegistryKey classKey = key) key = classKey.OpenSubKey("DefaultIcon");
+                    if (key != null)
                     {
-                        string strIconInfo = oldCfu.GetValue("").ToString();
-                        oldCfu.Close();
+                        string strIconInfo = key.GetValue("").ToString();
+                        key.Close();
 
                         // DefaultIcon reads "path,index"; a value without a comma throws on
                         // strIconParams[1] and ends in the fallback.
