@@ -56,10 +56,10 @@ namespace UDManager
             txtDownloadLocation.Text = Settings.strDlFolder;
             txtTempFileLocat.Text = Settings.strTempFolder;
             cckIEIntegration.Checked = determineIfIEIntegrated();
-            loadControlsFronResx();
+            loadControlsFromResx();
 
         }
-        void loadControlsFronResx() 
+        void loadControlsFromResx() 
         {
             tabControl1.TabPages[0].Text = Settings.GetStringResx("UdManager_settings_tabControl1");
             label1.Text = Settings.GetStringResx("UdManager_settings_label1");
